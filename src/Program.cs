@@ -35,7 +35,7 @@ namespace UserAndShare
         {
              string sharePath = @"C:\IZInstantLink\SharedImages";
 
-            string command = $"/k net share SharedImages={sharePath} /GRANT:Everyone,FULL";
+            string command = $"/k net share SharedImages={sharePath} /GRANT:Everyone,READ";
 
             try
             {
@@ -90,7 +90,7 @@ if ($ExistingShare) {
 } else {
     # Share doesn't exist, so create it
     Write-Host ""Creating new share '$ShareName'...""
-    New-SmbShare -Name $ShareName -Path $FolderPath -FullAccess ""Everyone""
+    New-SmbShare -Name $ShareName -Path $FolderPath -ReadAccess ""Everyone""
 }
 
 # Verify the share settings

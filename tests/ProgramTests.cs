@@ -51,20 +51,20 @@ namespace UserAndShare.Tests
         }
 
         [Fact]
-        public void FirstRunSharesImagesToEveryoneAndSecondRunFindsTheShare()
+        public void FirstRunSharesImagesToEveryoneReadOnlyAndSecondRunFindsTheShare()
         {
             var first = Run();
             Assert.Contains("Creating new share 'SharedImages'...", first.Output);
             AssertBothFolders();
             Assert.EndsWith(@"\SharedImages", (string)Share()["Path"]);
-            Assert.Equal(new[] { ("Everyone", "Full") }, Access());
+            Assert.Equal(new[] { ("Everyone", "Read") }, Access());
             Assert.False(File.Exists(Path.Combine(home, "myPS.ps1")));
 
             var second = Run();
             Assert.Equal(0, second.ExitCode);
             Assert.Contains("The folder is already shared as 'SharedImages'", second.Output);
             Assert.Contains("The share is already accessible to Everyone", second.Output);
-            Assert.Equal(new[] { ("Everyone", "Full") }, Access());
+            Assert.Equal(new[] { ("Everyone", "Read") }, Access());
         }
 
         [Fact]

@@ -17,8 +17,8 @@ function Get-SmbShareAccess {
 }
 
 function New-SmbShare {
-    [CmdletBinding()] param([string]$Name, [string]$Path, [string[]]$FullAccess)
-    $Share = [pscustomobject]@{ Name = $Name; Path = $Path; Access = @($FullAccess | ForEach-Object { New-Entry $Name $_ 'Full' }) }
+    [CmdletBinding()] param([string]$Name, [string]$Path, [string[]]$ReadAccess)
+    $Share = [pscustomobject]@{ Name = $Name; Path = $Path; Access = @($ReadAccess | ForEach-Object { New-Entry $Name $_ 'Read' }) }
     Save-Table (@(Read-Table) + $Share)
 }
 
