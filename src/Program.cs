@@ -16,13 +16,13 @@ namespace UserAndShare
 
         static void CreateFolders()
         {
-            string sharedImags = Path.Combine("C:\\", "IZInstantLink", "SharedImages");
+            string sharedImages = Path.Combine("C:\\", "IZInstantLink", "SharedImages");
             string outputFiles = Path.Combine("C:\\", "IZInstantLink", "IZInstantLinkOutput");
 
             // Create directories if they don't exist
-            if (!Directory.Exists(sharedImags))
+            if (!Directory.Exists(sharedImages))
             {
-                Directory.CreateDirectory(sharedImags);
+                Directory.CreateDirectory(sharedImages);
             }
 
             if (!Directory.Exists(outputFiles))
